@@ -2,7 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using BRATARENCommon;
+using BGYCommon;
 using Gma.System.MouseKeyHook;
 using RevitHook;
 using SelectionFilterHelper;

@@ -495,7 +495,7 @@ namespace ViewModels
                                 List<CurveLoop> listOffsetLoop = new List<CurveLoop>();
                                 List<CurveLoop> listOffsetLoop2 = new List<CurveLoop>();
                                 CurveLoop curveLoop2 = new CurveLoop();
-                                CurveLoop curveLoop3 = new CurveLoop();
+                                CurveLoop curveLoop4 = new CurveLoop();
                                 foreach (Autodesk.Revit.DB.Curve curve in filletOffsetLoop)
                                 {
                                     if (curve is Line)
@@ -509,11 +509,11 @@ namespace ViewModels
                                     if (curve is Line)
                                     {
                                         Line line = Extension.LineZ(curve as Line, yOffsetBottom);
-                                        curveLoop3.Append(line);
+                                        curveLoop4.Append(line);
                                     }
                                 }
                                 listOffsetLoop.Add(curveLoop2);
-                                listOffsetLoop2.Add(curveLoop3);
+                                listOffsetLoop2.Add(curveLoop4);
 
                                 var solid_goujian = GeometryCreationUtilities.CreateExtrusionGeometry(listOffsetLoop, XYZ.BasisZ, yOffsetTop - yOffsetBottom + 7);
                                 var retSolid_goujian = BooleanOperationsUtils.ExecuteBooleanOperation(solid_goujian, solid_floor,
@@ -567,15 +567,15 @@ namespace ViewModels
                                 var botomFace = solid_floor.Faces.OfType<PlanarFace>().FirstOrDefault(fa => fa.FaceNormal.IsAlmostEqualTo(-XYZ.BasisZ, tolerance));
                                 Solid floorSolid = GeometryCreationUtilities.CreateExtrusionGeometry(botomFace.GetEdgesAsCurveLoops(), -XYZ.BasisZ, 0.1);
 
-                                ElementIntersectsSolidFilter solidFilter = new ElementIntersectsSolidFilter(floorSolid);
+                                ElementIntersectsSolidFilter solidFilter2 = new ElementIntersectsSolidFilter(floorSolid);
 
-                                IList<Element> list = new FilteredElementCollector(doc, floors.Select(s => s.Id).ToList()).WherePasses(solidFilter).ToElements();
-                                if (list == null || list.Count == 0) { SysTransaction.TransEnd(); continue; }
+                                IList<Element> list2 = new FilteredElementCollector(doc, floors.Select(s => s.Id).ToList()).WherePasses(solidFilter2).ToElements();
+                                if (list2 == null || list2.Count == 0) { SysTransaction.TransEnd(); continue; }
 
                                 //筏板材质
                                 var ele1_Mater = (item.FloorType as HostObjAttributes).GetCompoundStructure().GetMaterialId(0);
                                 //垫层材质
-                                var ele2_Mater = ((list[0] as Autodesk.Revit.DB.Floor).FloorType as HostObjAttributes).GetCompoundStructure().GetMaterialId(0);
+                                var ele2_Mater = ((list2[0] as Autodesk.Revit.DB.Floor).FloorType as HostObjAttributes).GetCompoundStructure().GetMaterialId(0);
 
                                 var bottomEdges = botomFace.EdgeLoops.OfType<EdgeArray>().SelectMany(sm => sm.OfType<Edge>());
                                 foreach (var edge in bottomEdges)

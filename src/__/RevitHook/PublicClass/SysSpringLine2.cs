@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BRATARENCommon;
+using BGYCommon;
 using Gma.System.MouseKeyHook;
 using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;

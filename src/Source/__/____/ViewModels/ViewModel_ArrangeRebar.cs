@@ -1,4 +1,4 @@
-using BRATARENCommon;
+using BGYCommon;
 using Models;
 using Prism.Commands;
 using Prism.Mvvm;
