@@ -27,5 +27,12 @@ namespace Views
                 Close();
             }
         }
+        /// <summary>
+        /// 切换钢筋类型：ListBoxSelectedItem 已由绑定更新，执行视图模型的切换命令
+        /// </summary>
+        private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ViewModel_ArrangeRebar)?.ListBoxSelectionChangedCommand.Execute(null);
+        }
     }
 }

@@ -51,10 +51,10 @@ namespace LineCreateArea
                 IEnumerable<FilledRegionType> filledRegionTypes = new FilteredElementCollector(doc).OfClass(typeof(FilledRegionType)).WhereElementIsElementType().OfType<FilledRegionType>();
                 var view = new Views.View_LineCreateArea(filledRegionTypes.Select(s => s.Name).ToList());
                 
-                double halfWidth = double.Parse(view.FillWidth.Text) / 609.6;
                 while (true)
                 {
                     if (view.ShowDialog() == true) return;
+                    double halfWidth = double.Parse(view.FillWidth.Text) / 609.6;
                     if (view.IsPick)
                     {
                         bool isWinCanInvisible = false;
