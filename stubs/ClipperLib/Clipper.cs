@@ -59,7 +59,7 @@ namespace ClipperLib
     /// </summary>
     public class Clipper
     {
-        private readonly Clipper64 clipper = new Clipper64();
+        private readonly Clipper64 clipper = new Clipper64 { PreserveCollinear = false };
 
         /// <summary>
         /// 加入一条路径；退化的路径（闭合少于 3 点、开放少于 2 点）或开放的裁剪路径不加入，返回 false
