@@ -1095,7 +1095,7 @@ namespace ArrangeRebar
                     Parameter para2 = ins.GetParameter2("钢筋信息");
 
                     para1.Set(circle.Radius);
-                    para2.Set(item.Stiffener);
+                    para2.Set(item.RingStiffener);
 
                     //创建直段加强筋
                     //获取族类型

@@ -1290,7 +1290,7 @@ namespace ViewModels
                             break;
                     }
 
-                    if (ListBoxSelectedItem != "放射筋" || ListBoxSelectedItem != "矩形洞口补强筋" || ListBoxSelectedItem != "圆形洞口补强筋")
+                    if (ListBoxSelectedItem != "放射筋" && ListBoxSelectedItem != "矩形洞口补强筋" && ListBoxSelectedItem != "圆形洞口补强筋")
                     {
                         if ((string.IsNullOrEmpty(itemSelected.LeftLength) == false && double.TryParse(itemSelected.LeftLength, out _) == false) ||
                             (string.IsNullOrEmpty(itemSelected.RightLength) == false && double.TryParse(itemSelected.RightLength, out _) == false) ||
