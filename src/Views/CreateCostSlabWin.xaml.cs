@@ -32,6 +32,7 @@ namespace Views
 
             ikeyboardMouseEvents.KeyUp -= new System.Windows.Forms.KeyEventHandler(i_KeyUp);
             ikeyboardMouseEvents.KeyUp += new System.Windows.Forms.KeyEventHandler(i_KeyUp);
+            ikeyboardMouseEvents.MouseDownExt += IkeyboardMouseEvents_MouseDownExt;
 
         }
 
