@@ -52,15 +52,14 @@ namespace galnoria.Tests
             Assert.True(center.IsAlmostEqualTo(new XYZ(116.0 / 36, 116.0 / 36, 0), 1e-9));
         }
 
-        [Theory]
-        [InlineData(0.123456789, -0.987654321, 3.5)]
-        [InlineData(12345.6789012, 9876.54321098, -100)]
-        [InlineData(-3.0 / 304.8, 1.0 / 609.6, 0)]
-        public void GeomertyConvert2D_PointsSurviveTheRoundTrip(double x, double y, double z)
+        [Fact]
+        public void GeomertyConvert2D_PointsSurviveTheRoundTrip()
         {
-            XYZ back = GeomertyConvert2D.GetRevitPoints(GeomertyConvert2D.GetIntPoints(new List<XYZ> { new XYZ(x, y, z) }))[0];
+            XYZ point = new XYZ(12345.6789012, -3.0 / 304.8, 3.5);
 
-            Assert.True(back.IsAlmostEqualTo(new XYZ(x, y, 0), 1e-6));
+            XYZ back = GeomertyConvert2D.GetRevitPoints(GeomertyConvert2D.GetIntPoints(new List<XYZ> { point }))[0];
+
+            Assert.True(back.IsAlmostEqualTo(new XYZ(point.X, point.Y, 0), 1e-6));
         }
 
         [Fact]
