@@ -72,16 +72,6 @@ namespace Autodesk.Revit.DB
             return this.ToList();
         }
 
-        public ICollection<ElementId> ToElementIds()
-        {
-            return this.Select(e => e.Id).ToList();
-        }
-
-        public Element FirstElement()
-        {
-            return this.FirstOrDefault();
-        }
-
         public IEnumerator<Element> GetEnumerator()
         {
             return document.Elements.Where(e => conditions.All(c => c(e))).GetEnumerator();
@@ -98,48 +88,36 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public abstract class ElementFilter
     {
-        internal ElementFilter()
-        {
-        }
-
         public abstract bool PassesFilter(Element element);
     }
 
     /// <summary>
-    /// 包围盒与给定范围相交（含相接）的图元
+    /// 包围盒与给定范围相交的图元。替身不求包围盒相交：没有图元通过
     /// </summary>
     public class BoundingBoxIntersectsFilter : ElementFilter
     {
-        private readonly Outline outline;
-
         public BoundingBoxIntersectsFilter(Outline outline)
         {
-            this.outline = outline;
         }
 
         public override bool PassesFilter(Element element)
         {
-            BoundingBoxXYZ box = element.get_BoundingBox(null);
-            return box != null && new Outline(box.Min, box.Max).Intersects(outline, XYZ.Tolerance);
+            return false;
         }
     }
 
     /// <summary>
-    /// 与实体相交的图元。实体求交不重建：以图元包围盒与实体包围盒相交代之
+    /// 与实体相交的图元。实体求交不重建：没有图元通过
     /// </summary>
     public class ElementIntersectsSolidFilter : ElementFilter
     {
-        private readonly Solid solid;
-
         public ElementIntersectsSolidFilter(Solid solid)
         {
-            this.solid = solid;
         }
 
         public override bool PassesFilter(Element element)
         {
-            BoundingBoxXYZ solidBox = solid.GetBoundingBox();
-            return solidBox != null && !(element is ElementType) && new BoundingBoxIntersectsFilter(new Outline(solidBox.Min, solidBox.Max)).PassesFilter(element);
+            return false;
         }
     }
 }

@@ -52,64 +52,37 @@ namespace Autodesk.Revit.DB
             return PointAt(index == 0 ? t0 : t1);
         }
 
-        public void MakeBound(double startParameter, double endParameter)
-        {
-            t0 = startParameter;
-            t1 = endParameter;
-            bound = true;
-        }
-
         public virtual void MakeUnbound()
         {
             bound = false;
         }
 
-        public Curve Clone()
+        internal Curve Clone()
         {
             return (Curve)MemberwiseClone();
         }
-
-        public abstract Curve CreateReversed();
 
         /// <summary>
         /// 曲线上与曲线相距 offsetDist 的曲线；偏移方向为切向 × referenceVector
         /// </summary>
         public abstract Curve CreateOffset(double offsetDist, XYZ referenceVector);
 
-        public abstract Curve CreateTransformed(Transform transform);
+        internal abstract Curve CreateTransformed(Transform transform);
 
         public abstract IList<XYZ> Tessellate();
-
-        internal double ToRaw(double parameter, bool normalized)
-        {
-            if (!normalized)
-            {
-                return parameter;
-            }
-            if (bound)
-            {
-                return t0 + parameter * (t1 - t0);
-            }
-            return Period > 0 ? t0 + parameter * Period : parameter;
-        }
-
-        public XYZ Evaluate(double parameter, bool normalized)
-        {
-            return PointAt(ToRaw(parameter, normalized));
-        }
 
         /// <summary>
         /// Origin 为该点，BasisX 为一阶导数，BasisY 为二阶导数，BasisZ 为两者的叉积（对原始参数求导）
         /// </summary>
         public Transform ComputeDerivatives(double parameter, bool normalized)
         {
-            double t = ToRaw(parameter, normalized);
-            Transform transform = Transform.Identity;
-            transform.Origin = PointAt(t);
-            transform.BasisX = DerivativeAt(t);
-            transform.BasisY = SecondDerivativeAt(t);
-            transform.BasisZ = transform.BasisX.CrossProduct(transform.BasisY);
-            return transform;
+            double t = parameter;
+            if (normalized)
+            {
+                t = bound ? t0 + parameter * (t1 - t0) : Period > 0 ? t0 + parameter * Period : parameter;
+            }
+            XYZ d1 = DerivativeAt(t), d2 = SecondDerivativeAt(t);
+            return new Transform(PointAt(t), d1, d2, d1.CrossProduct(d2));
         }
 
         /// <summary>
@@ -131,7 +104,7 @@ namespace Autodesk.Revit.DB
                 t = PointAt(t0).DistanceTo(point) <= PointAt(t1).DistanceTo(point) ? t0 : t1;
             }
             XYZ onCurve = PointAt(t);
-            return new IntersectionResult(onCurve, t, onCurve.DistanceTo(point));
+            return new IntersectionResult(onCurve, onCurve.DistanceTo(point));
         }
 
         public double Distance(XYZ point)
@@ -151,11 +124,6 @@ namespace Autodesk.Revit.DB
         {
             double m = value % period;
             return m < 0 ? m + period : m;
-        }
-
-        public SetComparisonResult Intersect(Curve curve)
-        {
-            return Intersect(curve, out _);
         }
 
         /// <summary>
@@ -233,25 +201,13 @@ namespace Autodesk.Revit.DB
             return (point - origin).DotProduct(direction);
         }
 
-        public override void MakeUnbound()
-        {
-            base.MakeUnbound();
-            t0 = double.NegativeInfinity;
-            t1 = double.PositiveInfinity;
-        }
-
-        public override Curve CreateReversed()
-        {
-            return bound ? CreateBound(GetEndPoint(1), GetEndPoint(0)) : CreateUnbound(origin, -direction);
-        }
-
         public override Curve CreateOffset(double offsetDist, XYZ referenceVector)
         {
             XYZ shift = direction.CrossProduct(referenceVector).Normalize() * offsetDist;
             return new Line(origin + shift, direction, t0, t1, bound);
         }
 
-        public override Curve CreateTransformed(Transform transform)
+        internal override Curve CreateTransformed(Transform transform)
         {
             return bound
                 ? CreateBound(transform.OfPoint(GetEndPoint(0)), transform.OfPoint(GetEndPoint(1)))
@@ -287,7 +243,7 @@ namespace Autodesk.Revit.DB
                     return SetComparisonResult.Disjoint;
                 }
                 resultArray = new IntersectionResultArray();
-                resultArray.Append(new IntersectionResult(pa, s, 0));
+                resultArray.Append(new IntersectionResult(pa, 0));
                 return SetComparisonResult.Overlap;
             }
             if (w.CrossProduct(a.direction).GetLength() > Tol)
@@ -320,10 +276,10 @@ namespace Autodesk.Revit.DB
                 }
             }
             resultArray = new IntersectionResultArray();
-            resultArray.Append(new IntersectionResult(a.PointAt(from), from, 0));
+            resultArray.Append(new IntersectionResult(a.PointAt(from), 0));
             if (to - from > Tol)
             {
-                resultArray.Append(new IntersectionResult(a.PointAt(to), to, 0));
+                resultArray.Append(new IntersectionResult(a.PointAt(to), 0));
             }
             return SetComparisonResult.Overlap;
         }
@@ -354,11 +310,11 @@ namespace Autodesk.Revit.DB
 
         public double Radius { get; }
 
-        public XYZ XDirection { get; }
+        private XYZ XDirection { get; }
 
-        public XYZ YDirection { get; }
+        private XYZ YDirection { get; }
 
-        public XYZ Normal => XDirection.CrossProduct(YDirection).Normalize();
+        private XYZ Normal => XDirection.CrossProduct(YDirection).Normalize();
 
         /// <summary>
         /// 起于 end0、经过 pointOnArc、止于 end1 的圆弧
@@ -423,15 +379,6 @@ namespace Autodesk.Revit.DB
             t1 = 2 * Math.PI;
         }
 
-        public override Curve CreateReversed()
-        {
-            if (!bound)
-            {
-                return new Arc(Center, Radius, 0, 2 * Math.PI, XDirection, -YDirection) { bound = false };
-            }
-            return Create(GetEndPoint(1), GetEndPoint(0), Evaluate(0.5, true));
-        }
-
         /// <summary>
         /// 切向 × referenceVector 指向圆外（referenceVector 与 Normal 同向）时半径加大
         /// </summary>
@@ -441,7 +388,7 @@ namespace Autodesk.Revit.DB
             return new Arc(Center, Radius + sign * offsetDist, t0, t1, XDirection, YDirection) { bound = bound };
         }
 
-        public override Curve CreateTransformed(Transform transform)
+        internal override Curve CreateTransformed(Transform transform)
         {
             XYZ x = transform.OfVector(XDirection);
             return new Arc(transform.OfPoint(Center), Radius * x.GetLength(), t0, t1, x, transform.OfVector(YDirection)) { bound = bound };
@@ -468,39 +415,31 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class IntersectionResult
     {
-        internal IntersectionResult(XYZ point, double parameter, double distance)
+        internal IntersectionResult(XYZ point, double distance)
         {
             XYZPoint = point;
-            Parameter = parameter;
             Distance = distance;
         }
 
         public XYZ XYZPoint { get; }
 
-        public double Parameter { get; }
-
         public double Distance { get; }
     }
 
-    public class IntersectionResultArray : IEnumerable
+    public class IntersectionResultArray
     {
         private readonly List<IntersectionResult> items = new List<IntersectionResult>();
 
         public int Size => items.Count;
 
-        public IntersectionResult get_Item(int index)
+        internal IntersectionResult get_Item(int index)
         {
             return items[index];
         }
 
-        public void Append(IntersectionResult item)
+        internal void Append(IntersectionResult item)
         {
             items.Add(item);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
         }
     }
 
@@ -520,7 +459,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Curve> curves = new List<Curve>();
 
-        public static CurveLoop Create(IList<Curve> curves)
+        internal static CurveLoop Create(IList<Curve> curves)
         {
             CurveLoop loop = new CurveLoop();
             foreach (Curve curve in curves)
@@ -533,14 +472,6 @@ namespace Autodesk.Revit.DB
         public void Append(Curve curve)
         {
             curves.Add(curve.Clone());
-        }
-
-        /// <summary>
-        /// 末端不回到首端（空环也算开）
-        /// </summary>
-        public bool IsOpen()
-        {
-            return curves.Count == 0 || !curves[curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curves[0].GetEndPoint(0));
         }
 
         public static CurveLoop CreateViaTransform(CurveLoop loop, Transform transform)
@@ -596,16 +527,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Curve> curves = new List<Curve>();
 
-        public int Size => curves.Count;
-
         public void Append(Curve curve)
         {
             curves.Add(curve);
-        }
-
-        public Curve get_Item(int index)
-        {
-            return curves[index];
         }
 
         public IEnumerator GetEnumerator()

@@ -90,7 +90,7 @@ namespace Autodesk.Revit.DB
             }
             deleted.Add(element.Id);
             Joins.RemoveAll(j => j.Key == element.Id || j.Value == element.Id);
-            foreach (Element dependent in elements.Values.Where(e => e.GetTypeId() == element.Id || (e as FamilySymbol)?.FamilyId == element.Id).ToList())
+            foreach (Element dependent in elements.Values.Where(e => e.TypeId == element.Id || (e as FamilySymbol)?.FamilyId == element.Id).ToList())
             {
                 Remove(dependent, deleted);
             }
@@ -122,7 +122,7 @@ namespace Autodesk.Revit.DB
     /// <summary>
     /// 图元 Id：按值比较
     /// </summary>
-    public class ElementId : System.IComparable<ElementId>
+    public class ElementId
     {
         public ElementId(int id)
         {
@@ -137,11 +137,6 @@ namespace Autodesk.Revit.DB
 
         public static ElementId InvalidElementId => new ElementId(-1);
 
-        public int CompareTo(ElementId other)
-        {
-            return IntegerValue.CompareTo(other.IntegerValue);
-        }
-
         public override bool Equals(object obj)
         {
             return obj is ElementId other && other.IntegerValue == IntegerValue;
@@ -150,11 +145,6 @@ namespace Autodesk.Revit.DB
         public override int GetHashCode()
         {
             return IntegerValue;
-        }
-
-        public override string ToString()
-        {
-            return IntegerValue.ToString();
         }
 
         public static bool operator ==(ElementId a, ElementId b)
@@ -173,22 +163,12 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class Category
     {
-        private Category(BuiltInCategory categoryId)
+        internal Category(BuiltInCategory categoryId)
         {
             Id = new ElementId(categoryId);
         }
 
         public ElementId Id { get; }
-
-        public static Category GetCategory(Document document, BuiltInCategory categoryId)
-        {
-            return categoryId == BuiltInCategory.INVALID ? null : new Category(categoryId);
-        }
-
-        internal static Category Of(ElementId categoryId)
-        {
-            return categoryId == null || categoryId == ElementId.InvalidElementId ? null : new Category((BuiltInCategory)categoryId.IntegerValue);
-        }
     }
 
     public enum BuiltInCategory
@@ -234,8 +214,7 @@ namespace Autodesk.Revit.Creation
         /// </summary>
         public Floor NewFoundationSlab(CurveArray profile, FloorType floorType, Level level, bool structural, XYZ normal)
         {
-            Floor floor = new Floor(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_StructuralFoundation) };
-            floor.ChangeTypeId(floorType.Id);
+            Floor floor = new Floor(document) { Category = new Category(BuiltInCategory.OST_StructuralFoundation), TypeId = floorType.Id };
             List<Curve> curves = profile.Cast<Curve>().ToList();
             if (curves.Count > 0)
             {
@@ -255,9 +234,7 @@ namespace Autodesk.Revit.Creation
 
         public SlabEdge NewSlabEdge(SlabEdgeType slabEdgeType, Reference slabEdge)
         {
-            SlabEdge edge = new SlabEdge(document);
-            edge.ChangeTypeId(slabEdgeType.Id);
-            return edge;
+            return new SlabEdge(document) { TypeId = slabEdgeType.Id };
         }
     }
 }

@@ -15,7 +15,6 @@ namespace Autodesk.Revit.DB
         private string name;
         private List<Parameter> parameters = new List<Parameter>();
         private Dictionary<Guid, Entity> entities = new Dictionary<Guid, Entity>();
-        private ElementId typeId = ElementId.InvalidElementId;
 
         /// <summary>
         /// 图元自身的几何对象（get_Geometry 返回它们）
@@ -37,39 +36,27 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public string Name
         {
-            get => name ?? Document.GetElement(typeId)?.Name ?? string.Empty;
-            set => name = value;
+            get => name ?? Document.GetElement(TypeId)?.Name ?? string.Empty;
+            internal set => name = value;
         }
 
-        /// <summary>
-        /// 类别（setter 为替身所加，用 Category.GetCategory 取得）
-        /// </summary>
-        public Category Category { get; set; }
+        public Category Category { get; internal set; }
 
         public Location Location { get; protected set; }
 
         /// <summary>
         /// 视图专有图元所属的视图；模型图元为 InvalidElementId
         /// </summary>
-        public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
+        internal ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
 
-        public ElementId GetTypeId()
-        {
-            return typeId;
-        }
-
-        public ElementId ChangeTypeId(ElementId typeId)
-        {
-            this.typeId = typeId ?? ElementId.InvalidElementId;
-            return Id;
-        }
+        internal ElementId TypeId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>
         /// 按名称找参数；没有时返回 null
         /// </summary>
         public Parameter LookupParameter(string name)
         {
-            return parameters.FirstOrDefault(p => p.Definition.Name == name);
+            return parameters.FirstOrDefault(p => p.Name == name);
         }
 
         public Parameter get_Parameter(BuiltInParameter parameterId)
@@ -77,44 +64,31 @@ namespace Autodesk.Revit.DB
             return parameters.FirstOrDefault(p => p.BuiltInParameter == parameterId);
         }
 
-        /// <summary>
-        /// 替身：给图元定义一个参数（已有同名参数时返回它）
-        /// </summary>
-        public Parameter AddParameter(string name, StorageType storageType)
-        {
-            return LookupParameter(name) ?? Add(new Parameter(this, name, storageType, null));
-        }
-
         internal Parameter AddParameter(BuiltInParameter parameterId, string name, StorageType storageType)
         {
-            return get_Parameter(parameterId) ?? Add(new Parameter(this, name, storageType, parameterId));
-        }
-
-        private Parameter Add(Parameter parameter)
-        {
+            Parameter parameter = new Parameter(this, name, storageType, parameterId);
             parameters.Add(parameter);
             return parameter;
         }
 
         /// <summary>
-        /// 图元的几何：替身里只有设进来的形体（如 DirectShape.SetShape、基础底板的拉伸体、族类型的 SetShape）
+        /// 图元的几何：替身里只有设进来的形体（如 DirectShape.SetShape、基础底板的拉伸体）
         /// </summary>
         public GeometryElement get_Geometry(Options options)
         {
-            return new GeometryElement(GeometryObjects());
-        }
-
-        internal virtual IEnumerable<GeometryObject> GeometryObjects()
-        {
-            return Shapes;
+            return new GeometryElement(Shapes);
         }
 
         /// <summary>
-        /// 由几何、位置点（及曲线、边界）求出的包围盒；什么都没有时为 null
+        /// 由实体与位置点求出的包围盒；什么都没有时为 null
         /// </summary>
         public BoundingBoxXYZ get_BoundingBox(View view)
         {
-            List<XYZ> points = ExtentPoints().ToList();
+            List<XYZ> points = Shapes.OfType<Solid>().SelectMany(s => s.ExtentPoints()).ToList();
+            if (Location is LocationPoint lp)
+            {
+                points.Add(lp.Point);
+            }
             if (points.Count == 0)
             {
                 return null;
@@ -124,31 +98,6 @@ namespace Autodesk.Revit.DB
                 Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
                 Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
             };
-        }
-
-        internal virtual IEnumerable<XYZ> ExtentPoints()
-        {
-            List<XYZ> points = GeometryObjects().SelectMany(GeometryPoints).ToList();
-            if (Location is LocationPoint lp)
-            {
-                points.Add(lp.Point);
-            }
-            return points;
-        }
-
-        private static IEnumerable<XYZ> GeometryPoints(GeometryObject obj)
-        {
-            switch (obj)
-            {
-                case Solid solid:
-                    return solid.ExtentPoints();
-                case Curve curve when curve.IsBound || curve is Arc:
-                    return curve.Tessellate();
-                case GeometryInstance instance:
-                    return instance.GetInstanceGeometry().SelectMany(GeometryPoints);
-                default:
-                    return Enumerable.Empty<XYZ>();
-            }
         }
 
         /// <summary>
@@ -205,26 +154,12 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum StorageType
+    internal enum StorageType
     {
-        None,
         Integer,
         Double,
         String,
         ElementId
-    }
-
-    /// <summary>
-    /// 参数的定义（名称）
-    /// </summary>
-    public class Definition
-    {
-        internal Definition(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 
     /// <summary>
@@ -233,35 +168,28 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class Parameter
     {
+        private readonly StorageType storageType;
+        private Element element;
         private object value;
 
         internal Parameter(Element element, string name, StorageType storageType, BuiltInParameter? builtInParameter)
         {
-            Element = element;
-            Definition = new Definition(name);
-            StorageType = storageType;
+            this.element = element;
+            Name = name;
+            this.storageType = storageType;
             BuiltInParameter = builtInParameter;
         }
 
-        public Element Element { get; private set; }
-
-        public Definition Definition { get; }
-
-        public StorageType StorageType { get; }
+        internal string Name { get; }
 
         internal BuiltInParameter? BuiltInParameter { get; }
 
-        public bool HasValue { get; private set; }
-
-        /// <summary>
-        /// setter 为替身所加
-        /// </summary>
-        public bool IsReadOnly { get; set; }
+        public bool IsReadOnly { get; }
 
         internal Parameter CopyFor(Element element)
         {
             Parameter copy = (Parameter)MemberwiseClone();
-            copy.Element = element;
+            copy.element = element;
             return copy;
         }
 
@@ -287,18 +215,12 @@ namespace Autodesk.Revit.DB
 
         private bool Store(StorageType type, object newValue)
         {
-            if (IsReadOnly || type != StorageType)
+            if (IsReadOnly || type != storageType)
             {
                 return false;
             }
             value = newValue;
-            HasValue = true;
             return true;
-        }
-
-        public string AsString()
-        {
-            return StorageType == StorageType.String ? value as string : null;
         }
 
         public double AsDouble()
@@ -306,38 +228,26 @@ namespace Autodesk.Revit.DB
             return value is double d ? d : 0;
         }
 
-        public int AsInteger()
-        {
-            return value is int i ? i : 0;
-        }
-
-        public ElementId AsElementId()
-        {
-            return value as ElementId ?? ElementId.InvalidElementId;
-        }
-
         /// <summary>
         /// 显示值：长度为取整的毫米数；图元 Id 为所指图元的名称（族类型为“族名 : 类型名”）
         /// </summary>
         public string AsValueString()
         {
-            switch (StorageType)
+            switch (storageType)
             {
                 case StorageType.Double:
                     return ((long)Math.Round(AsDouble() * 304.8)).ToString(CultureInfo.InvariantCulture);
                 case StorageType.Integer:
-                    return AsInteger().ToString(CultureInfo.InvariantCulture);
+                    return (value is int i ? i : 0).ToString(CultureInfo.InvariantCulture);
                 case StorageType.String:
-                    return AsString();
-                case StorageType.ElementId:
-                    Element target = Element.Document.GetElement(AsElementId());
+                    return value as string;
+                default:
+                    Element target = element.Document.GetElement(value as ElementId);
                     if (target == null)
                     {
                         return "<无>";
                     }
                     return target is FamilySymbol symbol ? symbol.FamilyName + " : " + symbol.Name : target.Name;
-                default:
-                    return null;
             }
         }
 
@@ -346,7 +256,7 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public bool SetValueString(string text)
         {
-            switch (StorageType)
+            switch (storageType)
             {
                 case StorageType.Double:
                     return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double mm) && Set(mm / 304.8);
@@ -398,28 +308,18 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// 点绕轴转动；轴为竖直时转角随之增减（轴朝下则反向）
+        /// 点绕轴转动（右手定则）；轴为竖直时转角随之增减（轴朝下则反向）
         /// </summary>
         public override bool Rotate(Line axis, double angle)
         {
-            XYZ direction = axis.Direction;
-            Point = Transform.CreateRotationAtPoint(direction, angle, axis.Origin).OfPoint(Point);
-            if (direction.CrossProduct(XYZ.BasisZ).GetLength() <= XYZ.Tolerance)
+            XYZ k = axis.Direction, v = Point - axis.Origin;
+            double cos = Math.Cos(angle), sin = Math.Sin(angle);
+            Point = axis.Origin + v * cos + k.CrossProduct(v) * sin + k * (k.DotProduct(v) * (1 - cos));
+            if (k.CrossProduct(XYZ.BasisZ).GetLength() <= XYZ.Tolerance)
             {
-                Rotation = Curve.Mod(Rotation + angle * Math.Sign(direction.Z), 2 * Math.PI);
+                Rotation = Curve.Mod(Rotation + angle * Math.Sign(k.Z), 2 * Math.PI);
             }
             return true;
-        }
-
-        internal void Mirror(Plane plane)
-        {
-            XYZ facing = new XYZ(Math.Cos(Rotation), Math.Sin(Rotation), 0);
-            XYZ mirrored = plane.Mirror(Point + facing) - plane.Mirror(Point);
-            Point = plane.Mirror(Point);
-            if (Math.Abs(plane.Normal.Z) <= XYZ.Tolerance)
-            {
-                Rotation = Curve.Mod(Math.Atan2(mirrored.Y, mirrored.X), 2 * Math.PI);
-            }
         }
     }
 

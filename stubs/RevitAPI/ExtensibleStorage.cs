@@ -9,42 +9,20 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     /// </summary>
     public class Schema
     {
-        private static readonly Dictionary<Guid, Schema> schemas = new Dictionary<Guid, Schema>();
-
-        internal Schema(Guid guid, string schemaName)
+        internal Schema(Guid guid)
         {
             GUID = guid;
-            SchemaName = schemaName;
         }
 
         public Guid GUID { get; }
-
-        public string SchemaName { get; }
-
-        public static Schema Lookup(Guid guid)
-        {
-            return schemas.TryGetValue(guid, out Schema schema) ? schema : null;
-        }
-
-        internal static Schema Register(Guid guid, string schemaName)
-        {
-            Schema schema = Lookup(guid);
-            if (schema == null)
-            {
-                schema = new Schema(guid, schemaName);
-                schemas[guid] = schema;
-            }
-            return schema;
-        }
     }
 
     /// <summary>
-    /// 架构生成器
+    /// 架构生成器（替身不记架构名）
     /// </summary>
     public class SchemaBuilder
     {
         private readonly Guid guid;
-        private string schemaName;
 
         public SchemaBuilder(Guid guid)
         {
@@ -53,13 +31,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public SchemaBuilder SetSchemaName(string name)
         {
-            schemaName = name;
             return this;
         }
 
         public Schema Finish()
         {
-            return Schema.Register(guid, schemaName);
+            return new Schema(guid);
         }
     }
 
@@ -70,7 +47,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Dictionary<string, object> fields = new Dictionary<string, object>();
 
-        public Entity()
+        internal Entity()
         {
         }
 

@@ -17,10 +17,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<GeometryObject> objects;
 
-        /// <summary>
-        /// 替身构造：由给定的几何对象组成
-        /// </summary>
-        public GeometryElement(IEnumerable<GeometryObject> objects)
+        internal GeometryElement(IEnumerable<GeometryObject> objects)
         {
             this.objects = objects.ToList();
         }
@@ -34,53 +31,14 @@ namespace Autodesk.Revit.DB
         {
             return GetEnumerator();
         }
-
-        internal GeometryElement Transformed(Transform transform)
-        {
-            return new GeometryElement(objects.Select(o => Transform(o, transform)));
-        }
-
-        private static GeometryObject Transform(GeometryObject obj, Transform transform)
-        {
-            switch (obj)
-            {
-                case Curve curve:
-                    return curve.CreateTransformed(transform);
-                case Solid solid:
-                    return solid.Transformed(transform);
-                case GeometryInstance instance:
-                    return new GeometryInstance(instance.SymbolGeometry, transform * instance.Transform);
-                default:
-                    return obj;
-            }
-        }
     }
 
     /// <summary>
-    /// 族实例的几何：族类型的几何加上实例的变换
+    /// 族实例的几何（替身不产生）
     /// </summary>
-    public class GeometryInstance : GeometryObject
+    public abstract class GeometryInstance : GeometryObject
     {
-        /// <summary>
-        /// 替身构造
-        /// </summary>
-        public GeometryInstance(GeometryElement symbolGeometry, Transform transform)
-        {
-            SymbolGeometry = symbolGeometry;
-            Transform = transform;
-        }
-
-        internal GeometryElement SymbolGeometry { get; }
-
-        public Transform Transform { get; }
-
-        /// <summary>
-        /// 变换到实例位置的几何
-        /// </summary>
-        public GeometryElement GetInstanceGeometry()
-        {
-            return SymbolGeometry.Transformed(Transform);
-        }
+        public abstract GeometryElement GetInstanceGeometry();
     }
 
     /// <summary>
@@ -139,20 +97,6 @@ namespace Autodesk.Revit.DB
             return centroid + direction * (distance / 2);
         }
 
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            List<XYZ> points = ExtentPoints().ToList();
-            if (points.Count == 0)
-            {
-                return null;
-            }
-            return new BoundingBoxXYZ
-            {
-                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
-                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
-            };
-        }
-
         internal IEnumerable<XYZ> ExtentPoints()
         {
             XYZ shift = direction * distance;
@@ -161,12 +105,6 @@ namespace Autodesk.Revit.DB
                 yield return p;
                 yield return p + shift;
             }
-        }
-
-        internal Solid Transformed(Transform transform)
-        {
-            XYZ dir = transform.OfVector(direction);
-            return new Solid(loops.Select(l => CurveLoop.CreateViaTransform(l, transform)), dir, distance * dir.GetLength());
         }
 
         /// <summary>
@@ -231,185 +169,57 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public abstract class Face : GeometryObject
     {
-        internal readonly List<CurveLoop> loops;
+        public abstract EdgeArrayArray EdgeLoops { get; }
 
-        internal Face(IEnumerable<CurveLoop> loops)
-        {
-            this.loops = loops.ToList();
-        }
-
-        public EdgeArrayArray EdgeLoops
-        {
-            get
-            {
-                EdgeArrayArray result = new EdgeArrayArray();
-                foreach (CurveLoop loop in loops)
-                {
-                    EdgeArray edges = new EdgeArray();
-                    foreach (Curve curve in loop)
-                    {
-                        edges.Append(new Edge(curve, null));
-                    }
-                    result.Append(edges);
-                }
-                return result;
-            }
-        }
-
-        public IList<CurveLoop> GetEdgesAsCurveLoops()
-        {
-            return loops.Select(l => CurveLoop.Create(l.ToList())).ToList();
-        }
+        public abstract IList<CurveLoop> GetEdgesAsCurveLoops();
 
         public abstract IntersectionResult Project(XYZ point);
     }
 
-    /// <summary>
-    /// 平面面
-    /// </summary>
-    public class PlanarFace : Face
+    public abstract class PlanarFace : Face
     {
-        internal PlanarFace(XYZ origin, XYZ faceNormal, IEnumerable<CurveLoop> loops) : base(loops)
-        {
-            Origin = origin;
-            FaceNormal = faceNormal.Normalize();
-        }
-
-        public XYZ Origin { get; }
-
-        public XYZ FaceNormal { get; }
-
-        /// <summary>
-        /// 点到面上的垂足；垂足落在外环外或洞内时返回 null
-        /// </summary>
-        public override IntersectionResult Project(XYZ point)
-        {
-            double height = (point - Origin).DotProduct(FaceNormal);
-            XYZ foot = point - FaceNormal * height;
-            int inside = 0;
-            for (int k = 0; k < loops.Count; k++)
-            {
-                if (Contains(loops[k], foot))
-                {
-                    inside += k == 0 ? 1 : -1;
-                }
-            }
-            return inside == 1 ? new IntersectionResult(foot, 0, Math.Abs(height)) : null;
-        }
-
-        /// <summary>
-        /// 按绕数判断面内的点是否在环内（环上算在内）
-        /// </summary>
-        private bool Contains(CurveLoop loop, XYZ point)
-        {
-            double winding = 0;
-            foreach (Curve curve in loop)
-            {
-                if (curve.Distance(point) <= XYZ.Tolerance)
-                {
-                    return true;
-                }
-                IList<XYZ> pts = curve.Tessellate();
-                for (int i = 0; i + 1 < pts.Count; i++)
-                {
-                    double a = (pts[i] - point).AngleOnPlaneTo(pts[i + 1] - point, FaceNormal);
-                    winding += a > Math.PI ? a - 2 * Math.PI : a;
-                }
-            }
-            return Math.Abs(winding) > Math.PI;
-        }
+        public abstract XYZ FaceNormal { get; }
     }
 
     /// <summary>
     /// 边（替身的实体不产生边）
     /// </summary>
-    public class Edge : GeometryObject
+    public abstract class Edge : GeometryObject
     {
-        private readonly Curve curve;
+        public abstract Reference Reference { get; }
 
-        internal Edge(Curve curve, Reference reference)
-        {
-            this.curve = curve;
-            Reference = reference;
-        }
+        public abstract double ApproximateLength { get; }
 
-        public Reference Reference { get; }
+        public abstract Curve AsCurve();
 
-        public double ApproximateLength => curve.Length;
-
-        public Curve AsCurve()
-        {
-            return curve.Clone();
-        }
-
-        /// <summary>
-        /// param 为 0 到 1 的规格化参数
-        /// </summary>
-        public Transform ComputeDerivatives(double param)
-        {
-            return curve.ComputeDerivatives(param, true);
-        }
+        public abstract Transform ComputeDerivatives(double param);
     }
 
+    /// <summary>
+    /// 面数组（替身的实体没有面，总为空）
+    /// </summary>
     public class FaceArray : IEnumerable
     {
-        private readonly List<Face> items = new List<Face>();
-
-        public int Size => items.Count;
-
-        public Face get_Item(int index)
-        {
-            return items[index];
-        }
-
         public IEnumerator GetEnumerator()
         {
-            return items.GetEnumerator();
+            return new Face[0].GetEnumerator();
         }
     }
 
+    /// <summary>
+    /// 边数组（替身的实体没有边，总为空）
+    /// </summary>
     public class EdgeArray : IEnumerable
     {
-        private readonly List<Edge> items = new List<Edge>();
-
-        public int Size => items.Count;
-
-        public Edge get_Item(int index)
-        {
-            return items[index];
-        }
-
-        public void Append(Edge item)
-        {
-            items.Add(item);
-        }
-
         public IEnumerator GetEnumerator()
         {
-            return items.GetEnumerator();
+            return new Edge[0].GetEnumerator();
         }
     }
 
-    public class EdgeArrayArray : IEnumerable
+    public abstract class EdgeArrayArray : IEnumerable
     {
-        private readonly List<EdgeArray> items = new List<EdgeArray>();
-
-        public int Size => items.Count;
-
-        public EdgeArray get_Item(int index)
-        {
-            return items[index];
-        }
-
-        public void Append(EdgeArray item)
-        {
-            items.Add(item);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
+        public abstract IEnumerator GetEnumerator();
     }
 
     /// <summary>

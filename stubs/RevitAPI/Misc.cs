@@ -20,10 +20,7 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -31,10 +28,7 @@ namespace Autodesk.Revit.Attributes
     {
         public RegenerationAttribute(RegenerationOption option)
         {
-            Option = option;
         }
-
-        public RegenerationOption Option { get; }
     }
 }
 
@@ -79,12 +73,11 @@ namespace Autodesk.Revit.DB
     public static class ElementTransformUtils
     {
         /// <summary>
-        /// 镜像复制：新建一个副本，其位置点（及竖直镜像面下的转角）关于平面镜像
+        /// 镜像复制：替身只新建一个副本，不算镜像后的位置
         /// </summary>
         public static void MirrorElement(Document document, ElementId elementToMirror, Plane plane)
         {
-            Element copy = document.GetElement(elementToMirror)?.CopyAsNew();
-            (copy?.Location as LocationPoint)?.Mirror(plane);
+            document.GetElement(elementToMirror)?.CopyAsNew();
         }
     }
 
@@ -95,7 +88,7 @@ namespace Autodesk.Revit.DB
     {
         public static void JoinGeometry(Document document, Element firstElement, Element secondElement)
         {
-            if (!AreJoined(document, firstElement.Id, secondElement.Id))
+            if (!document.Joins.Any(j => IsPair(j, firstElement.Id, secondElement.Id)))
             {
                 document.Joins.Add(new KeyValuePair<ElementId, ElementId>(firstElement.Id, secondElement.Id));
             }
@@ -112,11 +105,6 @@ namespace Autodesk.Revit.DB
                 .Select(j => j.Key == element.Id ? j.Value : j.Key).ToList();
         }
 
-        private static bool AreJoined(Document document, ElementId a, ElementId b)
-        {
-            return document.Joins.Any(j => IsPair(j, a, b));
-        }
-
         private static bool IsPair(KeyValuePair<ElementId, ElementId> join, ElementId a, ElementId b)
         {
             return (join.Key == a && join.Value == b) || (join.Key == b && join.Value == a);
@@ -127,10 +115,10 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Windows
 {
     /// <summary>
-    /// Revit 主窗口的句柄（测试可设，默认 IntPtr.Zero）
+    /// Revit 主窗口的句柄（替身没有主窗口，为 IntPtr.Zero）
     /// </summary>
     public static class ComponentManager
     {
-        public static IntPtr ApplicationWindow { get; set; } = IntPtr.Zero;
+        public static IntPtr ApplicationWindow { get; } = IntPtr.Zero;
     }
 }

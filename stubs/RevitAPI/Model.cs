@@ -16,18 +16,17 @@ namespace Autodesk.Revit.DB
 
     public class Level : Element
     {
-        public Level(Document document) : base(document)
+        private Level(Document document) : base(document)
         {
         }
 
-        public double Elevation { get; set; }
+        public double Elevation { get; }
     }
 
     public class Material : Element
     {
-        public Material(Document document) : base(document)
+        private Material(Document document) : base(document)
         {
-            Category = Category.GetCategory(document, BuiltInCategory.OST_Materials);
         }
     }
 
@@ -36,44 +35,36 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class View : Element
     {
-        protected View(Document document, XYZ viewDirection, Level genLevel) : base(document)
+        protected View(Document document, XYZ viewDirection) : base(document)
         {
             ViewDirection = viewDirection;
-            GenLevel = genLevel;
         }
 
         public XYZ ViewDirection { get; }
 
         public Level GenLevel { get; }
 
-        public SketchPlane SketchPlane { get; set; }
+        public SketchPlane SketchPlane { get; }
     }
 
     /// <summary>
-    /// 平面视图：朝下看（ViewDirection 为 +Z），工作平面在其标高处
+    /// 平面视图：朝下看（ViewDirection 为 +Z）
     /// </summary>
     public class ViewPlan : View
     {
-        private readonly PlanViewRange viewRange;
-
-        public ViewPlan(Document document, Level level = null) : base(document, XYZ.BasisZ, level)
+        public ViewPlan(Document document) : base(document, XYZ.BasisZ)
         {
-            SketchPlane = new SketchPlane(document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, level?.Elevation ?? 0)));
-            viewRange = new PlanViewRange(level?.Id ?? ElementId.InvalidElementId);
         }
 
-        /// <summary>
-        /// 视图范围（返回的即视图自身的范围，改它就改了视图）
-        /// </summary>
         public PlanViewRange GetViewRange()
         {
-            return viewRange;
+            return new PlanViewRange();
         }
     }
 
     public class ViewSection : View
     {
-        public ViewSection(Document document, XYZ viewDirection) : base(document, viewDirection, null)
+        private ViewSection(Document document) : base(document, null)
         {
         }
     }
@@ -85,37 +76,18 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// 平面视图范围：各平面的标高与偏移；默认都在视图标高处、偏移 0
+    /// 平面视图范围：替身的平面视图没有标高，各平面都是无效标高、偏移 0
     /// </summary>
     public class PlanViewRange
     {
-        private readonly Dictionary<PlanViewPlane, ElementId> levels = new Dictionary<PlanViewPlane, ElementId>();
-        private readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>();
-        private readonly ElementId defaultLevel;
-
-        internal PlanViewRange(ElementId defaultLevel)
-        {
-            this.defaultLevel = defaultLevel;
-        }
-
         public ElementId GetLevelId(PlanViewPlane planViewPlane)
         {
-            return levels.TryGetValue(planViewPlane, out ElementId id) ? id : defaultLevel;
+            return ElementId.InvalidElementId;
         }
 
         public double GetOffset(PlanViewPlane planViewPlane)
         {
-            return offsets.TryGetValue(planViewPlane, out double offset) ? offset : 0;
-        }
-
-        public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId)
-        {
-            levels[planViewPlane] = levelId;
-        }
-
-        public void SetOffset(PlanViewPlane planViewPlane, double offset)
-        {
-            offsets[planViewPlane] = offset;
+            return 0;
         }
     }
 
@@ -124,16 +96,8 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class SketchPlane : Element
     {
-        private readonly Plane plane;
-
-        internal SketchPlane(Document document, Plane plane) : base(document)
+        private SketchPlane(Document document) : base(document)
         {
-            this.plane = plane;
-        }
-
-        public Plane GetPlane()
-        {
-            return plane;
         }
     }
 
@@ -142,26 +106,14 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class Family : Element
     {
-        private readonly List<KeyValuePair<string, StorageType>> instanceParameters = new List<KeyValuePair<string, StorageType>>();
-
-        public Family(Document document) : base(document)
+        internal Family(Document document) : base(document)
         {
         }
 
         public ISet<ElementId> GetFamilySymbolIds()
         {
-            return new HashSet<ElementId>(Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
+            return new HashSet<ElementId>(Document.Elements.OfType<FamilySymbol>().Where(s => s.FamilyId == Id).Select(s => s.Id));
         }
-
-        /// <summary>
-        /// 替身：声明族的一个实例参数，此后放置的每个实例都带上它
-        /// </summary>
-        public void AddInstanceParameter(string name, StorageType storageType)
-        {
-            instanceParameters.Add(new KeyValuePair<string, StorageType>(name, storageType));
-        }
-
-        internal IEnumerable<KeyValuePair<string, StorageType>> InstanceParameters => instanceParameters;
     }
 
     /// <summary>
@@ -169,17 +121,14 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class FamilySymbol : ElementType
     {
-        public FamilySymbol(Family family) : base(family.Document)
+        private FamilySymbol(Family family) : base(family.Document)
         {
             FamilyId = family.Id;
-            Category = family.Category;
         }
 
         internal ElementId FamilyId { get; }
 
-        public Family Family => Document.GetElement(FamilyId) as Family;
-
-        public string FamilyName => Family?.Name ?? string.Empty;
+        public string FamilyName => Document.GetElement(FamilyId)?.Name ?? string.Empty;
 
         public bool IsActive { get; private set; }
 
@@ -187,47 +136,21 @@ namespace Autodesk.Revit.DB
         {
             IsActive = true;
         }
-
-        /// <summary>
-        /// 替身：族类型的几何（族坐标），其实例的几何为它变换到实例位置
-        /// </summary>
-        public void SetShape(IList<GeometryObject> shape)
-        {
-            Shapes = shape.ToList();
-        }
     }
 
     /// <summary>
-    /// 族实例：点位置，类别随族类型，带着族声明的实例参数
+    /// 族实例：点位置，类别随族类型
     /// </summary>
     public class FamilyInstance : Element
     {
-        public FamilyInstance(Document document, FamilySymbol symbol, XYZ location) : base(document)
+        internal FamilyInstance(Document document, FamilySymbol symbol, XYZ location) : base(document)
         {
-            ChangeTypeId(symbol.Id);
+            TypeId = symbol.Id;
             Category = symbol.Category;
             Location = new LocationPoint(location, 0);
-            foreach (KeyValuePair<string, StorageType> parameter in symbol.Family?.InstanceParameters ?? Enumerable.Empty<KeyValuePair<string, StorageType>>())
-            {
-                AddParameter(parameter.Key, parameter.Value);
-            }
         }
 
-        public FamilySymbol Symbol => Document.GetElement(GetTypeId()) as FamilySymbol;
-
-        /// <summary>
-        /// 族类型有几何时，加上一个 GeometryInstance：先绕 Z 转 Rotation，再移到位置点
-        /// </summary>
-        internal override IEnumerable<GeometryObject> GeometryObjects()
-        {
-            List<GeometryObject> symbolShapes = Symbol?.Shapes;
-            if (symbolShapes == null || symbolShapes.Count == 0 || !(Location is LocationPoint lp))
-            {
-                return Shapes;
-            }
-            Transform transform = Transform.CreateTranslation(lp.Point) * Transform.CreateRotationAtPoint(XYZ.BasisZ, lp.Rotation, XYZ.Zero);
-            return Shapes.Concat(new[] { new GeometryInstance(new GeometryElement(symbolShapes), transform) });
-        }
+        public FamilySymbol Symbol => Document.GetElement(TypeId) as FamilySymbol;
     }
 
     /// <summary>
@@ -237,11 +160,11 @@ namespace Autodesk.Revit.DB
     {
         public Floor(Document document) : base(document)
         {
-            Category = Category.GetCategory(document, BuiltInCategory.OST_Floors);
+            Category = new Category(BuiltInCategory.OST_Floors);
             AddParameter(BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, "自标高的高度偏移", StorageType.Double).Set(0.0);
         }
 
-        public FloorType FloorType => Document.GetElement(GetTypeId()) as FloorType;
+        public FloorType FloorType => Document.GetElement(TypeId) as FloorType;
     }
 
     /// <summary>
@@ -251,9 +174,8 @@ namespace Autodesk.Revit.DB
     {
         private CompoundStructure structure;
 
-        protected HostObjAttributes(Document document, CompoundStructure structure) : base(document)
+        protected HostObjAttributes(Document document) : base(document)
         {
-            this.structure = structure;
         }
 
         /// <summary>
@@ -270,25 +192,11 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>
-    /// 楼板类型：新建时只有一个厚度为 0 的结构层
-    /// </summary>
     public class FloorType : HostObjAttributes
     {
-        public FloorType(Document document)
-            : base(document, CompoundStructure.CreateSimpleCompoundStructure(new List<CompoundStructureLayer>
-            {
-                new CompoundStructureLayer(0, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId)
-            }))
+        private FloorType(Document document) : base(document)
         {
-            Category = Category.GetCategory(document, BuiltInCategory.OST_Floors);
         }
-    }
-
-    public enum MaterialFunctionAssignment
-    {
-        None = 0,
-        Structure = 1
     }
 
     /// <summary>
@@ -296,18 +204,15 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public class CompoundStructureLayer
     {
-        public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId)
+        internal CompoundStructureLayer(double width, ElementId materialId)
         {
             Width = width;
-            Function = function;
             MaterialId = materialId;
         }
 
-        public double Width { get; set; }
+        internal double Width { get; set; }
 
-        public MaterialFunctionAssignment Function { get; set; }
-
-        public ElementId MaterialId { get; set; }
+        internal ElementId MaterialId { get; set; }
 
         /// <summary>
         /// 层号即其在构造中的序号
@@ -322,19 +227,14 @@ namespace Autodesk.Revit.DB
     {
         private List<CompoundStructureLayer> layers = new List<CompoundStructureLayer>();
 
-        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers)
-        {
-            return new CompoundStructure { layers = layers.Select(CopyLayer).ToList() };
-        }
-
         private static CompoundStructureLayer CopyLayer(CompoundStructureLayer layer)
         {
-            return new CompoundStructureLayer(layer.Width, layer.Function, layer.MaterialId);
+            return new CompoundStructureLayer(layer.Width, layer.MaterialId);
         }
 
         internal CompoundStructure Copy()
         {
-            return CreateSimpleCompoundStructure(layers);
+            return new CompoundStructure { layers = layers.Select(CopyLayer).ToList() };
         }
 
         public IList<CompoundStructureLayer> GetLayers()
@@ -350,7 +250,7 @@ namespace Autodesk.Revit.DB
         /// <summary>
         /// 各层厚度之和
         /// </summary>
-        public double GetWidth()
+        internal double GetWidth()
         {
             return layers.Sum(l => l.Width);
         }
@@ -394,26 +294,23 @@ namespace Autodesk.Revit.DB
 
         public static FilledRegion Create(Document document, ElementId typeId, ElementId viewId, IList<CurveLoop> boundaries)
         {
-            FilledRegion region = new FilledRegion(document) { OwnerViewId = viewId };
-            region.ChangeTypeId(typeId);
-            region.boundaries = boundaries.Select(l => CurveLoop.Create(l.ToList())).ToList();
-            return region;
+            return new FilledRegion(document)
+            {
+                OwnerViewId = viewId,
+                TypeId = typeId,
+                boundaries = boundaries.Select(l => CurveLoop.Create(l.ToList())).ToList()
+            };
         }
 
         public IList<CurveLoop> GetBoundaries()
         {
             return boundaries.Select(l => CurveLoop.Create(l.ToList())).ToList();
         }
-
-        internal override IEnumerable<XYZ> ExtentPoints()
-        {
-            return base.ExtentPoints().Concat(boundaries.SelectMany(l => l).SelectMany(c => c.Tessellate()));
-        }
     }
 
     public class FilledRegionType : ElementType
     {
-        public FilledRegionType(Document document) : base(document)
+        private FilledRegionType(Document document) : base(document)
         {
         }
     }
@@ -428,18 +325,12 @@ namespace Autodesk.Revit.DB
             GeometryCurve = curve;
         }
 
-        public Curve GeometryCurve { get; set; }
-
-        internal override IEnumerable<XYZ> ExtentPoints()
-        {
-            IEnumerable<XYZ> points = base.ExtentPoints();
-            return GeometryCurve != null && (GeometryCurve.IsBound || GeometryCurve is Arc) ? points.Concat(GeometryCurve.Tessellate()) : points;
-        }
+        public Curve GeometryCurve { get; }
     }
 
     public class ModelCurve : CurveElement
     {
-        public ModelCurve(Document document, Curve curve) : base(document, curve)
+        internal ModelCurve(Document document, Curve curve) : base(document, curve)
         {
         }
     }
@@ -453,32 +344,27 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public bool HorizontalFlipped { get; private set; }
-
+        /// <summary>
+        /// 替身的放样没有轮廓几何，翻转不改变什么
+        /// </summary>
         public void HorizontalFlip()
         {
-            HorizontalFlipped = !HorizontalFlipped;
         }
     }
 
     public class SlabEdge : HostedSweep
     {
-        public SlabEdge(Document document) : base(document)
+        internal SlabEdge(Document document) : base(document)
         {
         }
 
-        public SlabEdgeType SlabEdgeType => Document.GetElement(GetTypeId()) as SlabEdgeType;
+        public SlabEdgeType SlabEdgeType => Document.GetElement(TypeId) as SlabEdgeType;
     }
 
-    /// <summary>
-    /// 楼板边类型：带“材质”和“轮廓”两个图元 Id 参数
-    /// </summary>
     public class SlabEdgeType : ElementType
     {
-        public SlabEdgeType(Document document) : base(document)
+        private SlabEdgeType(Document document) : base(document)
         {
-            AddParameter(BuiltInParameter.MATERIAL_ID_PARAM, "材质", StorageType.ElementId).Set(ElementId.InvalidElementId);
-            AddParameter("轮廓", StorageType.ElementId).Set(ElementId.InvalidElementId);
         }
     }
 
@@ -488,7 +374,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// 标记：视图专有，记住所标的图元与标头位置
+    /// 标记：视图专有
     /// </summary>
     public class IndependentTag : Element
     {
@@ -496,15 +382,9 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public ElementId TaggedLocalElementId { get; private set; }
-
-        public XYZ TagHeadPosition { get; set; }
-
         public static IndependentTag Create(Document document, ElementId symbolId, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagOrientation tagOrientation, XYZ pnt)
         {
-            IndependentTag tag = new IndependentTag(document) { OwnerViewId = ownerDBViewId, TaggedLocalElementId = referenceToTag.ElementId, TagHeadPosition = pnt };
-            tag.ChangeTypeId(symbolId);
-            return tag;
+            return new IndependentTag(document) { OwnerViewId = ownerDBViewId, TypeId = symbolId };
         }
     }
 
@@ -519,7 +399,7 @@ namespace Autodesk.Revit.DB
 
         public static DirectShape CreateElement(Document document, ElementId categoryId)
         {
-            return new DirectShape(document) { Category = Category.Of(categoryId) };
+            return new DirectShape(document) { Category = new Category((BuiltInCategory)categoryId.IntegerValue) };
         }
 
         public void SetShape(IList<GeometryObject> shape)

@@ -18,13 +18,13 @@ namespace Autodesk.Revit.DB
             Bottom = bottom;
         }
 
-        public int Left { get; set; }
+        public int Left { get; }
 
-        public int Top { get; set; }
+        public int Top { get; }
 
-        public int Right { get; set; }
+        public int Right { get; }
 
-        public int Bottom { get; set; }
+        public int Bottom { get; }
     }
 }
 
@@ -37,9 +37,7 @@ namespace Autodesk.Revit.UI
 
     public enum Result
     {
-        Failed = -1,
-        Succeeded = 0,
-        Cancelled = 1
+        Succeeded = 0
     }
 
     /// <summary>
@@ -132,13 +130,10 @@ namespace Autodesk.Revit.UI
     }
 
     /// <summary>
-    /// 视图窗口：窗口矩形（默认 0,0,800,600）与可见模型范围的两角（默认 (0,0,0)、(80,60,0)）
+    /// 视图窗口：替身的窗口固定为矩形 0,0,800,600，可见模型范围的两角为 (0,0,0)、(80,60,0)
     /// </summary>
     public class UIView
     {
-        private XYZ lowerLeft = new XYZ(0, 0, 0);
-        private XYZ upperRight = new XYZ(80, 60, 0);
-
         internal UIView(ElementId viewId)
         {
             ViewId = viewId;
@@ -146,14 +141,9 @@ namespace Autodesk.Revit.UI
 
         public ElementId ViewId { get; }
 
-        /// <summary>
-        /// 替身：窗口矩形，测试可以改
-        /// </summary>
-        public Rectangle WindowRectangle { get; set; } = new Rectangle(0, 0, 800, 600);
-
         public Rectangle GetWindowRectangle()
         {
-            return new Rectangle(WindowRectangle.Left, WindowRectangle.Top, WindowRectangle.Right, WindowRectangle.Bottom);
+            return new Rectangle(0, 0, 800, 600);
         }
 
         /// <summary>
@@ -161,13 +151,7 @@ namespace Autodesk.Revit.UI
         /// </summary>
         public IList<XYZ> GetZoomCorners()
         {
-            return new List<XYZ> { lowerLeft, upperRight };
-        }
-
-        public void ZoomAndCenterRectangle(XYZ viewCorner1, XYZ viewCorner2)
-        {
-            lowerLeft = new XYZ(System.Math.Min(viewCorner1.X, viewCorner2.X), System.Math.Min(viewCorner1.Y, viewCorner2.Y), System.Math.Min(viewCorner1.Z, viewCorner2.Z));
-            upperRight = new XYZ(System.Math.Max(viewCorner1.X, viewCorner2.X), System.Math.Max(viewCorner1.Y, viewCorner2.Y), System.Math.Max(viewCorner1.Z, viewCorner2.Z));
+            return new List<XYZ> { new XYZ(0, 0, 0), new XYZ(80, 60, 0) };
         }
     }
 }
@@ -245,15 +229,10 @@ namespace Autodesk.Revit.UI.Selection
             throw new OperationCanceledException("用户取消了拾取。");
         }
 
-        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter)
-        {
-            return PickObjects(objectType, selectionFilter, null);
-        }
-
         /// <summary>
         /// 队列中过滤器接受的全部引用（队列随之清空）
         /// </summary>
-        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter)
         {
             List<Reference> picked = ObjectPicks.Where(r => Admits(selectionFilter, r)).ToList();
             ObjectPicks.Clear();
