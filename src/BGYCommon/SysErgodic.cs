@@ -92,7 +92,7 @@ namespace BGYCommon
         /// </summary>
         public static Material GetConcMaterial(Document doc, string materialName)
         {
-            return new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().FirstOrDefault(m => m.Name == materialName);
+            return doc.GetFirstElement<Material>(materialName);
         }
     }
 }

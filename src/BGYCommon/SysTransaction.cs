@@ -34,18 +34,7 @@ namespace BGYCommon
         /// </summary>
         public static void TransEnd()
         {
-            Transaction current = Take();
-            if (current == null)
-            {
-                return;
-            }
-            using (current)
-            {
-                if (current.GetStatus() == TransactionStatus.Started)
-                {
-                    current.Commit();
-                }
-            }
+            Finish(t => t.Commit());
         }
 
         /// <summary>
@@ -53,7 +42,16 @@ namespace BGYCommon
         /// </summary>
         public static void RollBack()
         {
-            Transaction current = Take();
+            Finish(t => t.RollBack());
+        }
+
+        /// <summary>
+        /// 取下开着的事务，仍在进行时以 end 结束它
+        /// </summary>
+        private static void Finish(Func<Transaction, TransactionStatus> end)
+        {
+            Transaction current = transaction;
+            transaction = null;
             if (current == null)
             {
                 return;
@@ -62,16 +60,9 @@ namespace BGYCommon
             {
                 if (current.GetStatus() == TransactionStatus.Started)
                 {
-                    current.RollBack();
+                    end(current);
                 }
             }
-        }
-
-        private static Transaction Take()
-        {
-            Transaction current = transaction;
-            transaction = null;
-            return current;
         }
     }
 
