@@ -1106,6 +1106,10 @@ namespace ArrangeRebar
                     {
                         symbol1 = symbols1.FirstOrDefault();
                     }
+                    if (!(symbol1 as FamilySymbol).IsActive)
+                    {
+                        (symbol1 as FamilySymbol).Activate();
+                    }
 
                     var pts = circle.Tessellate();
                     double xMin = pts.Select(s => s.X).Min(), xMax = pts.Select(s => s.X).Max();

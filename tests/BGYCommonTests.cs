@@ -103,6 +103,7 @@ namespace galnoria.Tests
         [Theory]
         [InlineData(0, 0, 10, 10, 0, 10, 10, 0, true, 5, 5)]      // 相交
         [InlineData(0, 0, 5, 0, 5, 0, 5, 5, true, 5, 0)]          // 端点相接
+        [InlineData(0, 0, 5, 0, 5, 0, 9, 0, true, 5, 0)]          // 共线相接
         [InlineData(0, 0, 10, 0, 0, 1, 10, 1, false, 0, 0)]       // 平行
         [InlineData(0, 0, 4, 0, 5, -1, 5, 1, false, 0, 0)]        // 延长线才相交
         public void IntersectionPoint_OfBoundLines(double ax, double ay, double bx, double by,

@@ -97,5 +97,16 @@ namespace galnoria.Tests
             Assert.Empty(cancelled.ReturnAllLines());
             Assert.False(cancelled.isFinish);
         }
+
+        [Fact]
+        public void ReversePen_IsTheInverseOfTheViewBackground()
+        {
+            UIApplication app = Command().Application;
+            app.Application.BackgroundColor = new Color(0, 64, 255);
+
+            System.Drawing.Pen pen = SysRHDrawPublic.ReversePen(new CommandData(app));
+
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 191, 0).ToArgb(), pen.Color.ToArgb());
+        }
     }
 }

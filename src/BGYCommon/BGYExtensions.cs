@@ -107,7 +107,8 @@ namespace BGYCommon
         }
 
         /// <summary>
-        /// 两线的交点（有界线只算线段内）；不相交或平行时返回 null
+        /// 两线的交点（有界线只算线段内）；不相交或平行时返回 null，
+        /// 但两条有界线共线且相接或重叠时返回一条线落在另一条上的端点
         /// </summary>
         public static XYZ IntersectionPoint(this Line line, Line other)
         {
@@ -123,7 +124,12 @@ namespace BGYCommon
             double denom = a * c - b * b;
             if (denom <= 1e-12 * a * c)
             {
-                return null;
+                if (!line.IsBound || !other.IsBound)
+                {
+                    return null;
+                }
+                return new[] { p1, p1 + d1 }.FirstOrDefault(p => OnSegment(p, p2, d2))
+                    ?? new[] { p2, p2 + d2 }.FirstOrDefault(p => OnSegment(p, p1, d1));
             }
             double t = (b * e - c * d) / denom;
             double s = (a * e - b * d) / denom;
@@ -143,6 +149,16 @@ namespace BGYCommon
         {
             double tolerance = Tolerance / System.Math.Sqrt(lengthSquared);
             return t >= -tolerance && t <= 1 + tolerance;
+        }
+
+        /// <summary>
+        /// 点 p 是否在线段 start + t·d（t 在 [0, 1]）上
+        /// </summary>
+        private static bool OnSegment(XYZ p, XYZ start, XYZ d)
+        {
+            double lengthSquared = d.DotProduct(d);
+            double t = (p - start).DotProduct(d) / lengthSquared;
+            return WithinSegment(t, lengthSquared) && (start + d * t).DistanceTo(p) <= Tolerance;
         }
 
         /// <summary>

@@ -44,6 +44,11 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public string VersionNumber => "2022";
+
+        /// <summary>
+        /// 视图背景色，默认白色
+        /// </summary>
+        public DB.Color BackgroundColor { get; set; } = new DB.Color(255, 255, 255);
     }
 }
 
@@ -70,6 +75,25 @@ namespace Autodesk.Revit.DB.Structure
 
 namespace Autodesk.Revit.DB
 {
+    /// <summary>
+    /// 颜色（RGB 各一字节）
+    /// </summary>
+    public class Color
+    {
+        public Color(byte red, byte green, byte blue)
+        {
+            Red = red;
+            Green = green;
+            Blue = blue;
+        }
+
+        public byte Red { get; }
+
+        public byte Green { get; }
+
+        public byte Blue { get; }
+    }
+
     public static class ElementTransformUtils
     {
         /// <summary>

@@ -30,11 +30,12 @@ namespace RevitHook
     public class SysRHDrawPublic
     {
         /// <summary>
-        /// 与视图背景（Revit 默认白色）反色的画笔，每次新建
+        /// 与视图背景（Application.BackgroundColor）反色的画笔，每次新建
         /// </summary>
         public static Pen ReversePen(CommandData cmd)
         {
-            return new Pen(Color.Black, 1);
+            Autodesk.Revit.DB.Color background = cmd.Doc.Application.BackgroundColor;
+            return new Pen(Color.FromArgb(255 - background.Red, 255 - background.Green, 255 - background.Blue), 1);
         }
     }
 
