@@ -745,8 +745,9 @@ namespace ViewModels
         /// <param name="flist_foundation"></param>
         private void UnjoinGeometry(Document doc, List<Autodesk.Revit.DB.Floor> flist_foundation)
         {
-            while (JoinGeometryUtils.GetJoinedElements(doc, flist_foundation.FirstOrDefault()).Count > 0 ||
-                JoinGeometryUtils.GetJoinedElements(doc, flist_foundation.LastOrDefault()).Count > 0)
+            bool isFailed = false;
+            while (!isFailed && flist_foundation.Count > 0 && (JoinGeometryUtils.GetJoinedElements(doc, flist_foundation.FirstOrDefault()).Count > 0 ||
+                JoinGeometryUtils.GetJoinedElements(doc, flist_foundation.LastOrDefault()).Count > 0))
             {
                 SysTransaction.TransStart(doc, "BGYTransaction");
                 try
@@ -765,6 +766,7 @@ namespace ViewModels
                 }
                 catch
                 {
+                    isFailed = true;
                 }
                 doc.Regenerate();
                 SysTransaction.TransEnd();
