@@ -29,6 +29,9 @@ namespace galnoria.Tests
         public void SpringLine_TwoPicksGiveTheLine_CancelGivesNull()
         {
             SysSpringLine2 tool = new SysSpringLine2(Command(new XYZ(1, 2, 0), new XYZ(5, 4, 0)));
+            //选起点之前按下 Shift
+            typeof(SysSpringLine2).GetMethod("M_GlobalHook_KeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(tool, new object[] { null, new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Shift) });
             tool.OnDraw();
             Line line = tool.ReturnSpringLine();
             AssertXYZ(new XYZ(1, 2, 0), line.GetEndPoint(0));

@@ -142,7 +142,7 @@ namespace RevitHook
         /// <param name="e"></param>
         private void M_GlobalHook_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Shift)
+            if (e.Shift && selPoint1 != null)
             {
                 Point par1 = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
                 SysRHDrawPoint pt1 = new SysRHDrawPoint(par1);
