@@ -1544,9 +1544,9 @@ namespace ArrangeRebar
                 BoundingBoxXYZ famBBox = instance.get_BoundingBox(null);
 
                 //板底标高
-                double floorBottomElevation = z - 1.3123359580052494;
+                double floorBottomElevation = z - 400 / 304.8;
                 //板顶标高
-                double floorTopElevation = z + 1.3123359580052494;
+                double floorTopElevation = z + 400 / 304.8;
 
                 Outline outLine = new Outline(new XYZ(famBBox.Min.X, famBBox.Min.Y, floorBottomElevation), new XYZ(famBBox.Max.X, famBBox.Max.Y, floorTopElevation));
 
@@ -1613,9 +1613,9 @@ namespace ArrangeRebar
                 double yMin = ys.Min(), yMax = ys.Max();
 
                 //板底标高
-                double floorBottomElevation = z - 1.3123359580052494;
+                double floorBottomElevation = z - 400 / 304.8;
                 //板顶标高
-                double floorTopElevation = z + 1.3123359580052494;
+                double floorTopElevation = z + 400 / 304.8;
 
                 Outline outLine = new Outline(new XYZ(xMin, yMin, floorBottomElevation), new XYZ(xMax, yMax,
                     floorTopElevation));
@@ -1753,7 +1753,7 @@ namespace ArrangeRebar
             }
 
             //沿垂直于线的方向偏移100mm
-            XYZ v2 = 0.32808398950131235 * line.Direction.CrossProduct(-XYZ.BasisZ).Normalize();
+            XYZ v2 = 100 / 304.8 * line.Direction.CrossProduct(-XYZ.BasisZ).Normalize();
             (ins.Location as LocationPoint).Move(v2);
 
             double length = line.Length * 304.8 + 1000;
