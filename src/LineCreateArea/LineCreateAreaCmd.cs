@@ -42,7 +42,7 @@ namespace LineCreateArea
                 var activeView = cmdRvt.View;
 
                 uidoc.ActiveView = activeView;
-                if (!((activeView as ViewPlan) is ViewPlan))
+                if (!(activeView is ViewPlan))
                 {
                     Dialog warning = new Dialog("请切换至平面视图。", "提示");
                     warning.ShowDialog();
@@ -67,9 +67,7 @@ namespace LineCreateArea
                         {
                             continue;
                         }
-                        List<Line> lines = new List<Line>();
-
-                        lines = curveElements.Select(s => s.GeometryCurve).OfType<Line>().ToList();
+                        List<Line> lines = curveElements.Select(s => s.GeometryCurve).OfType<Line>().ToList();
                         if (lines.Count() == 0 || lines == null) return;
 
                         List<List<Line>> lineGroups = new List<List<Line>>();
@@ -99,18 +97,18 @@ namespace LineCreateArea
                                 switch (view.LocationLine.Text)
                                 {
                                     case "中心线":
-                                        offsetLine = line.CreateOffset(double.Parse(view.FillWidth.Text) / 609.6, XYZ.BasisZ) as Line;
-                                        offsetReGeomerty = line.CreateOffset(-double.Parse(view.FillWidth.Text) / 609.6, XYZ.BasisZ) as Line;
+                                        offsetLine = line.CreateOffset(halfWidth, XYZ.BasisZ) as Line;
+                                        offsetReGeomerty = line.CreateOffset(-halfWidth, XYZ.BasisZ) as Line;
                                         break;
 
                                     case "外部线":
-                                        offsetLine = line.CreateOffset(double.Parse(view.FillWidth.Text) / 304.8, XYZ.BasisZ) as Line;
+                                        offsetLine = line.CreateOffset(halfWidth * 2, XYZ.BasisZ) as Line;
                                         offsetReGeomerty = line;
                                         break;
 
                                     case "内部线":
                                         offsetLine = line;
-                                        offsetReGeomerty = line.CreateOffset(-double.Parse(view.FillWidth.Text) / 304.8, XYZ.BasisZ) as Line;
+                                        offsetReGeomerty = line.CreateOffset(-halfWidth * 2, XYZ.BasisZ) as Line;
                                         break;
                                 }
                                 offsetReGeomerty = offsetReGeomerty.GetReversed();
@@ -257,18 +255,18 @@ namespace LineCreateArea
                             switch (view.LocationLine.Text)
                             {
                                 case "中心线":
-                                    offsetLine = line.CreateOffset(double.Parse(view.FillWidth.Text) / 609.6, XYZ.BasisZ) as Line;
-                                    offsetReGeomerty = line.CreateOffset(-double.Parse(view.FillWidth.Text) / 609.6, XYZ.BasisZ) as Line;
+                                    offsetLine = line.CreateOffset(halfWidth, XYZ.BasisZ) as Line;
+                                    offsetReGeomerty = line.CreateOffset(-halfWidth, XYZ.BasisZ) as Line;
                                     break;
 
                                 case "外部线":
-                                    offsetLine = line.CreateOffset(double.Parse(view.FillWidth.Text) / 304.8, XYZ.BasisZ) as Line;
+                                    offsetLine = line.CreateOffset(halfWidth * 2, XYZ.BasisZ) as Line;
                                     offsetReGeomerty = line;
                                     break;
 
                                 case "内部线":
                                     offsetLine = line;
-                                    offsetReGeomerty = line.CreateOffset(-double.Parse(view.FillWidth.Text) / 304.8, XYZ.BasisZ) as Line;
+                                    offsetReGeomerty = line.CreateOffset(-halfWidth * 2, XYZ.BasisZ) as Line;
                                     break;
                             }
                             offsetReGeomerty = offsetReGeomerty.GetReversed();
