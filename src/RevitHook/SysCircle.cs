@@ -187,7 +187,6 @@ namespace RevitHook
             Pen pen = SysRHDrawPublic.ReversePen(m_Cmd);
             pen.DashPattern = new float[4] { 50, 10, 10, 10 };
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
-            Pen penCenter = SysRHDrawPublic.ReversePen(m_Cmd);
             Pen penLength = SysRHDrawPublic.ReversePen(m_Cmd);
             penLength.Color = Color.Blue;
             Point par = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);

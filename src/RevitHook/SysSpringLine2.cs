@@ -171,10 +171,7 @@ namespace RevitHook
 
         public void OnPaintEvent(object sender, PaintEventArgs e)
         {
-            XYZ viewDirection = m_Cmd.Doc.ActiveView.ViewDirection.Normalize();
-            {
-                OnPaint(e);
-            }
+            OnPaint(e);
         }
 
         public void OnKeyDownEvent(object sender, KeyEventArgs e)
@@ -249,9 +246,6 @@ namespace RevitHook
             Pen pen = SysRHDrawPublic.ReversePen(m_Cmd);
             pen.DashPattern = new float[4] { 50, 10, 10, 10 };
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
-            Pen penCenter = SysRHDrawPublic.ReversePen(m_Cmd);
-            Pen penLength = SysRHDrawPublic.ReversePen(m_Cmd);
-            penLength.Color = Color.Blue;
             Point par = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
             SysRHDrawPoint pt1 = new SysRHDrawPoint(par);
             switch (c_type)
