@@ -187,7 +187,7 @@ namespace ViewModels
                     _IsZF2 = !config.IsZF1;
                 }
 
-                mainView.Closing += Window_Closed;
+                mainView.Closing += Window_Closing;
             }
             catch (Exception ex)
             {
@@ -377,8 +377,7 @@ namespace ViewModels
                                 if (null != topFace)
                                 {
                                     var cl = topFace.GetEdgesAsCurveLoops().FirstOrDefault();
-                                    CurveArray boundary = new CurveArray();
-                                    boundary = cl.ToCurveArray();
+                                    CurveArray boundary = cl.ToCurveArray();
                                     CurveLoop filletOffsetLoop = CurveLoop.CreateViaOffset(cl, 0.3.UnitMeterToFt(), XYZ.BasisZ);
                                     List<CurveLoop> listOffsetLoop = new List<CurveLoop>();
                                     CurveLoop curveLoop2 = new CurveLoop();
@@ -790,7 +789,7 @@ namespace ViewModels
             SysTransaction.TransEnd();
         }
 
-        private void Window_Closed(object sender, EventArgs e)
+        private void Window_Closing(object sender, EventArgs e)
         {
             SaveConfig();
         }
