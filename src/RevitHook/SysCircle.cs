@@ -189,7 +189,7 @@ namespace RevitHook
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
             Pen penLength = SysRHDrawPublic.ReversePen(m_Cmd);
             penLength.Color = Color.Blue;
-            Point par = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
+            Point par = m_Coord.RevitToClient(dlgCp.Handle, selPoint1);
             SysRHDrawPoint pt1 = new SysRHDrawPoint(par);
             SysRHDrawPoint pt2 = new SysRHDrawPoint(ptTemp);
             SysRHDrawLine line = new SysRHDrawLine(pt1, pt2);
@@ -226,10 +226,10 @@ namespace RevitHook
                 SysRHDrawLine ln5 = new SysRHDrawLine(pt2_4, pt2_5);
                 ln5.DrawLine(e.Graphics, penLength);
                 //显示半径
-                XYZ db1 = m_Crood.ClientToRevit(dlgCp.Handle, pt1_3.DrawPoint()) * 304.8;
-                XYZ db2 = m_Crood.ClientToRevit(dlgCp.Handle, pt2_3.DrawPoint()) * 304.8;
+                XYZ db1 = m_Coord.ClientToRevit(dlgCp.Handle, pt1_3.DrawPoint()) * 304.8;
+                XYZ db2 = m_Coord.ClientToRevit(dlgCp.Handle, pt2_3.DrawPoint()) * 304.8;
                 double db3 = db1.DistanceTo(db2);
-                int db5 = m_Crood.ClientRatioRevit(dlgCp.Handle) > 3 ? 10 : 1;
+                int db5 = m_Coord.ClientRatioRevit(dlgCp.Handle) > 3 ? 10 : 1;
                 db3 -= db3 % db5;
                 string strText = ((int)System.Math.Round(db3)).ToString();
                 ln3.DrawText(e.Graphics, Brushes.Aqua, strText);

@@ -101,10 +101,10 @@ namespace RevitHook
             if (selPoints.Count == 0) return;
 
             Pen pen = SysRHDrawPublic.ReversePen(m_Cmd);
-            SysRHDrawPoint last = new SysRHDrawPoint(m_Crood.RevitToClient(dlgCp.Handle, selPoints[0]));
+            SysRHDrawPoint last = new SysRHDrawPoint(m_Coord.RevitToClient(dlgCp.Handle, selPoints[0]));
             for (int i = 1; i < selPoints.Count; i++)
             {
-                SysRHDrawPoint pt = new SysRHDrawPoint(m_Crood.RevitToClient(dlgCp.Handle, selPoints[i]));
+                SysRHDrawPoint pt = new SysRHDrawPoint(m_Coord.RevitToClient(dlgCp.Handle, selPoints[i]));
                 new SysRHDrawLine(last, pt).DrawLine(e.Graphics, pen);
                 last = pt;
             }

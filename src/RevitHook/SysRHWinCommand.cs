@@ -38,7 +38,7 @@ namespace RevitHook
     public class SysRHWinCommand
     {
         protected CommandData m_Cmd;
-        protected SysRHCoord m_Crood;
+        protected SysRHCoord m_Coord;
         protected SysRHOverlay dlgCp;
 
         public event SysRHFocusEventHandler OnFocusEvent;
@@ -62,7 +62,7 @@ namespace RevitHook
             UIView uiView = m_Cmd.uiDoc.GetOpenUIViews().First(v => v.ViewId.IntegerValue == viewId.IntegerValue);
             Autodesk.Revit.DB.Rectangle rect = uiView.GetWindowRectangle();
             DrawingRectangle bounds = DrawingRectangle.FromLTRB(rect.Left, rect.Top, rect.Right, rect.Bottom);
-            m_Crood = new SysRHCoord(uiView, bounds.Width, bounds.Height);
+            m_Coord = new SysRHCoord(uiView, bounds.Width, bounds.Height);
 
             dlgCp = new SysRHOverlay(bounds);
             dlgCp.MouseMove += MouseMoved;
@@ -89,7 +89,7 @@ namespace RevitHook
         }
 
         /// <summary>
-        /// 关闭覆盖窗体；可重复调用。终结器线程上只做标记，不碰窗体。关闭后 m_Crood 与 dlgCp.Handle 仍可用
+        /// 关闭覆盖窗体；可重复调用。终结器线程上只做标记，不碰窗体。关闭后 m_Coord 与 dlgCp.Handle 仍可用
         /// </summary>
         public void DisposeCommand()
         {

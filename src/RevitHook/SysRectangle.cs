@@ -120,7 +120,7 @@ namespace RevitHook
             if (selPoint1 == null || selPoint2 != null) return;
 
             Pen pen = SysRHDrawPublic.ReversePen(m_Cmd);
-            Point par = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
+            Point par = m_Coord.RevitToClient(dlgCp.Handle, selPoint1);
             SysRHDrawPoint pt1 = new SysRHDrawPoint(par);
             SysRHDrawPoint pt2 = new SysRHDrawPoint(new Point(ptTemp.X, par.Y));
             SysRHDrawPoint pt3 = new SysRHDrawPoint(ptTemp);

@@ -69,7 +69,7 @@ namespace RevitHook
                 Line ln;
                 if (isAllowCross)
                 {
-                    Point ptpar1 = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
+                    Point ptpar1 = m_Coord.RevitToClient(dlgCp.Handle, selPoint1);
                     Line ln1 = Line.CreateBound(new XYZ(ptpar1.X - 999, ptpar1.Y, 0), new XYZ(ptpar1.X + 999, ptpar1.Y, 0));
                     Line ln2 = Line.CreateBound(new XYZ(ptpar1.X, ptpar1.Y - 999, 0), new XYZ(ptpar1.X, ptpar1.Y + 999, 0));
                     double db01 = ln1.Distance(new XYZ(ptTemp.X, ptTemp.Y, 0));
@@ -77,13 +77,13 @@ namespace RevitHook
                     if (db01 >= db02)
                     {
                         Point ptpar2 = new Point(ptpar1.X, ptTemp.Y);
-                        XYZ ptrvt2 = m_Crood.ClientToRevit(dlgCp.Handle, ptpar2);
+                        XYZ ptrvt2 = m_Coord.ClientToRevit(dlgCp.Handle, ptpar2);
                         selPoint2 = new XYZ(ptrvt2.X, ptrvt2.Y, selPoint2.Z);
                     }
                     else
                     {
                         Point ptpar2 = new Point(ptTemp.X, ptpar1.Y);
-                        XYZ ptrvt2 = m_Crood.ClientToRevit(dlgCp.Handle, ptpar2);
+                        XYZ ptrvt2 = m_Coord.ClientToRevit(dlgCp.Handle, ptpar2);
                         selPoint2 = new XYZ(ptrvt2.X, ptrvt2.Y, selPoint2.Z);
                     }
                 }
@@ -144,7 +144,7 @@ namespace RevitHook
         {
             if (e.Shift && selPoint1 != null)
             {
-                Point par1 = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
+                Point par1 = m_Coord.RevitToClient(dlgCp.Handle, selPoint1);
                 SysRHDrawPoint pt1 = new SysRHDrawPoint(par1);
                 SysRHDrawPoint pt2 = new SysRHDrawPoint(ptTemp);
                 SysRHDrawLine line = new SysRHDrawLine(pt1, pt2);
@@ -246,7 +246,7 @@ namespace RevitHook
             Pen pen = SysRHDrawPublic.ReversePen(m_Cmd);
             pen.DashPattern = new float[4] { 50, 10, 10, 10 };
             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
-            Point par = m_Crood.RevitToClient(dlgCp.Handle, selPoint1);
+            Point par = m_Coord.RevitToClient(dlgCp.Handle, selPoint1);
             SysRHDrawPoint pt1 = new SysRHDrawPoint(par);
             switch (c_type)
             {
