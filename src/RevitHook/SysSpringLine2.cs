@@ -6,7 +6,6 @@ using Autodesk.Revit.UI;
 using BGYCommon;
 using Gma.System.MouseKeyHook;
 using Point = System.Drawing.Point;
-using Color = System.Drawing.Color;
 using REApp = Autodesk.Revit.ApplicationServices;
 
 namespace RevitHook
