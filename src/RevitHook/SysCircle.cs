@@ -234,6 +234,8 @@ namespace RevitHook
                 string strText = ((int)System.Math.Round(db3)).ToString();
                 ln3.DrawText(e.Graphics, Brushes.Aqua, strText);
             }
+            pen.Dispose();
+            penLength.Dispose();
         }
     }
 }

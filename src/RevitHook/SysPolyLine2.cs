@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -85,10 +86,11 @@ namespace RevitHook
                 {
                     selPoints.Add(m_Cmd.uiDoc.Selection.PickPoint(strText));
                 }
-                catch
+                catch (Exception ex)
                 {
-                    isFinish = selPoints.Count > 1;
                     DisposeEvent();
+                    if (!(ex is Autodesk.Revit.Exceptions.OperationCanceledException)) throw;
+                    isFinish = selPoints.Count > 1;
                     return;
                 }
             }
@@ -112,6 +114,8 @@ namespace RevitHook
             penTemp.DashPattern = new float[4] { 50, 10, 10, 10 };
             penTemp.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
             new SysRHDrawLine(last, new SysRHDrawPoint(ptTemp)).DrawLine(e.Graphics, penTemp);
+            pen.Dispose();
+            penTemp.Dispose();
         }
     }
 }

@@ -129,6 +129,7 @@ namespace RevitHook
             new SysRHDrawLine(pt2, pt3).DrawLine(e.Graphics, pen);
             new SysRHDrawLine(pt3, pt4).DrawLine(e.Graphics, pen);
             new SysRHDrawLine(pt4, pt1).DrawLine(e.Graphics, pen);
+            pen.Dispose();
         }
     }
 }

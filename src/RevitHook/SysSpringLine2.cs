@@ -108,6 +108,7 @@ namespace RevitHook
             base.OnKeyDownEvent -= OnKeyDownEvent;
             m_GlobalHook.KeyDown -= M_GlobalHook_KeyDown;
             m_GlobalHook.KeyUp -= M_GlobalHook_KeyUp;
+            m_GlobalHook.Dispose();
         }
         /// <summary>
         /// 监听Shift按键
@@ -263,6 +264,7 @@ namespace RevitHook
             SysRHDrawPoint pt2 = new SysRHDrawPoint(ptTemp);
             SysRHDrawLine line = new SysRHDrawLine(pt1, pt2);
             line.DrawLine(e.Graphics, pen);
+            pen.Dispose();
         }
     }
 }
