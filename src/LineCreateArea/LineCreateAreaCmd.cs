@@ -392,9 +392,10 @@ namespace LineCreateArea
                     dialog.ShowDialog();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                SysTransaction.TransEnd();
+                SysTransaction.RollBack();
+                new Dialog(ex.Message, "提示").ShowDialog();
             }
         }
 
