@@ -170,12 +170,14 @@ namespace ArrangeRebar
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    SysTransaction.RollBack();
                     if (tg != null && tg.GetStatus() == TransactionStatus.Started)
                     {
-                        tg.Assimilate();
+                        tg.RollBack();
                     }
+                    new Dialog(ex.Message, "提示").ShowDialog();
                     return;
                 }
             }

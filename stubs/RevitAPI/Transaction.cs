@@ -111,6 +111,18 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
+        /// 撤销组内全部事务
+        /// </summary>
+        public TransactionStatus RollBack()
+        {
+            if (status == TransactionStatus.Started)
+            {
+                status = TransactionStatus.RolledBack;
+            }
+            return status;
+        }
+
+        /// <summary>
         /// 还开着时回滚
         /// </summary>
         public void Dispose()
