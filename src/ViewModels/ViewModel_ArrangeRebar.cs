@@ -1628,14 +1628,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.XUpThroughRebar == content)
+                                bool isSelected = DataGridSelectedItem.XUpThroughRebar == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XUpThroughRebar = "";
                                 }
 
                                 XUpThroughRebars.Remove(content);
 
-                                if (DataGridSelectedItem.XUpThroughRebar == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XUpThroughRebar = XUpThroughRebars.FirstOrDefault();
                                 }
@@ -1649,14 +1650,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.YUpThroughRebar == content)
+                                bool isSelected = DataGridSelectedItem.YUpThroughRebar == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YUpThroughRebar = "";
                                 }
 
                                 YUpThroughRebars.Remove(content);
 
-                                if (DataGridSelectedItem.YUpThroughRebar == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YUpThroughRebar = YUpThroughRebars.FirstOrDefault();
                                 }
@@ -1670,14 +1672,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.XDownThroughRebar == content)
+                                bool isSelected = DataGridSelectedItem.XDownThroughRebar == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XDownThroughRebar = "";
                                 }
 
                                 XDownThroughRebars.Remove(content);
 
-                                if (DataGridSelectedItem.XDownThroughRebar == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XDownThroughRebar = XDownThroughRebars.FirstOrDefault();
                                 }
@@ -1691,14 +1694,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.YDownThroughRebar == content)
+                                bool isSelected = DataGridSelectedItem.YDownThroughRebar == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YDownThroughRebar = "";
                                 }
 
                                 YDownThroughRebars.Remove(content);
                                 
-                                if (DataGridSelectedItem.YDownThroughRebar == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YDownThroughRebar = YDownThroughRebars.FirstOrDefault();
                                 }
@@ -1712,14 +1716,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.XDirectionBoardSurface == content)
+                                bool isSelected = DataGridSelectedItem.XDirectionBoardSurface == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XDirectionBoardSurface = "";
                                 }
 
                                 XDirectionBoardSurfaces.Remove(content);
                                 
-                                if (DataGridSelectedItem.XDirectionBoardSurface == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.XDirectionBoardSurface = XDirectionBoardSurfaces.FirstOrDefault();
                                 }
@@ -1733,14 +1738,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.YDirectionBoardSurface == content)
+                                bool isSelected = DataGridSelectedItem.YDirectionBoardSurface == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YDirectionBoardSurface = "";
                                 }
 
                                 YDirectionBoardSurfaces.Remove(content);
                                 
-                                if (DataGridSelectedItem.YDirectionBoardSurface == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.YDirectionBoardSurface = YDirectionBoardSurfaces.FirstOrDefault();
                                 }
@@ -1754,14 +1760,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ReinforcingBars == content)
+                                bool isSelected = DataGridSelectedItem.ReinforcingBars == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ReinforcingBars = "";
                                 }
 
                                 ReinforcingBarss.Remove(content);
                                 
-                                if (DataGridSelectedItem.ReinforcingBars == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ReinforcingBars = ReinforcingBarss.FirstOrDefault();
                                 }
@@ -1775,14 +1782,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.LeftLength == content)
+                                bool isSelected = DataGridSelectedItem.LeftLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.LeftLength = "";
                                 }
 
                                 LeftLengths.Remove(content);
                                 
-                                if (DataGridSelectedItem.LeftLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.LeftLength = LeftLengths.FirstOrDefault();
                                 }
@@ -1796,14 +1804,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.RightLength == content)
+                                bool isSelected = DataGridSelectedItem.RightLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.RightLength = "";
                                 }
 
                                 RightLengths.Remove(content);
 
-                                if (DataGridSelectedItem.RightLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.RightLength = RightLengths.FirstOrDefault();
                                 }
@@ -1817,14 +1826,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                bool isSelected = DataGridSelectedItem.ExtendedLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = "";
                                 }
 
                                 ExtendedLengths1.Remove(content);
 
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = ExtendedLengths1.FirstOrDefault();
                                 }
@@ -1838,14 +1848,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                bool isSelected = DataGridSelectedItem.ExtendedLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = "";
                                 }
 
                                 ExtendedLengths2.Remove(content);
                                 
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = ExtendedLengths2.FirstOrDefault();
                                 }
@@ -1859,14 +1870,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                bool isSelected = DataGridSelectedItem.ExtendedLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = "";
                                 }
 
                                 ExtendedLengths3.Remove(content);
                                 
-                                if (DataGridSelectedItem.ExtendedLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ExtendedLength = ExtendedLengths3.FirstOrDefault();
                                 }
@@ -1880,14 +1892,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.AnchorLength == content)
+                                bool isSelected = DataGridSelectedItem.AnchorLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.AnchorLength = "";
                                 }
 
                                 AnchorLengths.Remove(content);
                                 
-                                if (DataGridSelectedItem.AnchorLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.AnchorLength = AnchorLengths.FirstOrDefault();
                                 }
@@ -1901,14 +1914,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.Stiffener == content)
+                                bool isSelected = DataGridSelectedItem.Stiffener == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.Stiffener = "";
                                 }
 
                                 Stiffeners.Remove(content);
 
-                                if (DataGridSelectedItem.Stiffener == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.Stiffener = Stiffeners.FirstOrDefault();
                                 }
@@ -1922,14 +1936,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ObliqueStiffener == content)
+                                bool isSelected = DataGridSelectedItem.ObliqueStiffener == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ObliqueStiffener = "";
                                 }
 
                                 ObliqueStiffeners.Remove(content);
                                 
-                                if (DataGridSelectedItem.ObliqueStiffener == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ObliqueStiffener = ObliqueStiffeners.FirstOrDefault();
                                 }
@@ -1943,14 +1958,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.RingStiffener == content)
+                                bool isSelected = DataGridSelectedItem.RingStiffener == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.RingStiffener = "";
                                 }
 
                                 RingStiffeners.Remove(content);
 
-                                if (DataGridSelectedItem.RingStiffener == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.RingStiffener = RingStiffeners.FirstOrDefault();
                                 }
@@ -1964,14 +1980,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.ObliqueStiffenerLength == content)
+                                bool isSelected = DataGridSelectedItem.ObliqueStiffenerLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ObliqueStiffenerLength = "";
                                 }
 
                                 ObliqueStiffenerLengths.Remove(content);
 
-                                if (DataGridSelectedItem.ObliqueStiffenerLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.ObliqueStiffenerLength = ObliqueStiffenerLengths.FirstOrDefault();
                                 }
@@ -1985,14 +2002,15 @@ namespace ViewModels
                             }
                             else
                             {
-                                if (DataGridSelectedItem.AnchorIntoPlateLength == content)
+                                bool isSelected = DataGridSelectedItem.AnchorIntoPlateLength == content;
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.AnchorIntoPlateLength = "";
                                 }
 
                                 AnchorIntoPlateLengths.Remove(content);
 
-                                if (DataGridSelectedItem.AnchorIntoPlateLength == content)
+                                if (isSelected)
                                 {
                                     DataGridSelectedItem.AnchorIntoPlateLength = AnchorIntoPlateLengths.FirstOrDefault();
                                 }
