@@ -443,9 +443,10 @@ namespace ViewModels
                                     IsNeedDealCut = true;
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
                                 SysTransaction.RollBack();
+                                new Dialog(ex.Message, "提示").ShowDialog();
                             }
                         }
                         //垫层不与筏板连在一起的情况
@@ -550,9 +551,10 @@ namespace ViewModels
                                 deleteIds.Add(item.Id);
                                 SysTransaction.TransEnd();
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
                                 SysTransaction.RollBack();
+                                new Dialog(ex.Message, "提示").ShowDialog();
                             }
                         }
                         //扣减垫层
@@ -591,7 +593,7 @@ namespace ViewModels
 
                                         var slabEdgeType2 = GetSlabEdgeType("BY_S_底板_放坡_250x250");
                                         SysParameter qs_px = new SysParameter(slabEdgeType2, "轮廓");
-                                        if (qs_px.IsValid() && qs_cj.ToValueString() != "BY_S_轮廓_楼板边缘_底板放坡 : 250x250")
+                                        if (qs_px.IsValid() && qs_px.ToValueString() != "BY_S_轮廓_楼板边缘_底板放坡 : 250x250")
                                         { qs_px.SetValue(lk2_id); }
                                         var slabEdgePT = doc.Create.NewSlabEdge(slabEdgeType2, edge.Reference);
                                         slabEdgePT.SlabEdgeType.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM).Set(ele1_Mater);
@@ -669,7 +671,7 @@ namespace ViewModels
                         {
                             ElementIntersectsSolidFilter solidFilterIn = new ElementIntersectsSolidFilter(item.GetSolids().FirstOrDefault());
                             List<Element> conIns = new FilteredElementCollector(doc).WherePasses(solidFilterIn).Where(p => !flist_foundation.Any(a => a.Id == p.Id)).ToList();
-                            if (conIns.Count > 1)
+                            if (conIns.Count > 0)
                             {
                                 DealCut(item, conIns);
                             }
@@ -688,13 +690,14 @@ namespace ViewModels
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                SysTransaction.TransEnd();
+                SysTransaction.RollBack();
                 if (tg?.GetStatus() == TransactionStatus.Started)
                 {
-                    tg.Assimilate();
+                    tg.RollBack();
                 }
+                new Dialog(ex.Message, "提示").ShowDialog();
             }
             finally
             {
