@@ -127,10 +127,7 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public void Dispose()
         {
-            if (status == TransactionStatus.Started)
-            {
-                status = TransactionStatus.RolledBack;
-            }
+            RollBack();
         }
     }
 
